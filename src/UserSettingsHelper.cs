@@ -55,9 +55,9 @@ namespace RocketApp
       var local = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
       // Trimming separators and adding one back leaves exactly one trailing separator, so the
       // prefix test below ends at a folder boundary.
-      local = local.Trim(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+      local = local.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
       var appdata = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-      appdata = appdata.Trim(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+      appdata = appdata.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
 
       if (ret.StartsWith(local))
         ret = appdata + ret.Substring(local.Length);

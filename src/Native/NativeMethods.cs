@@ -1,0 +1,29 @@
+/*
+ * Declares the user32.dll calls that bring another instance's main window to the front.
+ */
+using System;
+using System.Runtime.InteropServices;
+
+namespace RocketApp.Native
+{
+  /// <summary>
+  /// How ShowWindow shows a window.
+  /// </summary>
+  public enum WindowShowStyle
+  {
+    /// <summary>Activates and displays a minimized or maximized window at its
+    /// original size and position (SW_RESTORE).</summary>
+    Restore = 9
+  }
+
+  internal static class NativeMethods
+  {
+    [DllImport("user32.dll")]
+    [return: MarshalAs(UnmanagedType.Bool)]
+    public static extern bool SetForegroundWindow(IntPtr hWnd);
+
+    [DllImport("user32.dll")]
+    [return: MarshalAs(UnmanagedType.Bool)]
+    public static extern bool ShowWindow(IntPtr hWnd, WindowShowStyle nCmdShow);
+  }
+}

@@ -1,0 +1,40 @@
+/*
+ * Tests the repair of corrupt user settings. xunit.runner.json turns off test AppDomains, so the
+ * test and the helper see the same user config file under Mono.
+ */
+using System.Configuration;
+using System.IO;
+using Xunit;
+
+namespace RocketApp.Tests
+{
+  public class UserSettingsHelperTests
+  {
+    class Settings : ApplicationSettingsBase
+    {
+    }
+
+    [Fact]
+    public void FixCorruptUserSettingsDeletesACorruptLocalConfigOnly()
+    {
+      var path = ConfigurationManager.OpenExeConfiguration(
+        ConfigurationUserLevel.PerUserRoamingAndLocal).FilePath;
+      Directory.CreateDirectory(Path.GetDirectoryName(path));
+      try
+      {
+        File.WriteAllText(path, "<configuration><userSettings");
+        UserSettingsHelper.FixCorruptUserSettings(new Settings());
+        ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.PerUserRoamingAndLocal);
+
+        const string intact = "<configuration />";
+        File.WriteAllText(path, intact);
+        UserSettingsHelper.FixCorruptUserSettings(new Settings());
+        Assert.Equal(intact, File.ReadAllText(path));
+      }
+      finally
+      {
+        File.Delete(path);
+      }
+    }
+  }
+}
