@@ -18,10 +18,16 @@ namespace RocketApp.Native
 
   internal static class NativeMethods
   {
+    /// <summary>
+    /// Brings the given window to the foreground and activates it.
+    /// </summary>
     [DllImport("user32.dll")]
     [return: MarshalAs(UnmanagedType.Bool)]
     public static extern bool SetForegroundWindow(IntPtr hWnd);
 
+    /// <summary>
+    /// Sets how the given window is shown.
+    /// </summary>
     [DllImport("user32.dll")]
     [return: MarshalAs(UnmanagedType.Bool)]
     public static extern bool ShowWindow(IntPtr hWnd, WindowShowStyle nCmdShow);
