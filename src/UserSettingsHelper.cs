@@ -1,9 +1,9 @@
 /*
  * Detects user settings that fail to load and replaces them with defaults. It opens both the
  * roaming and the roaming-plus-local user configuration. A configuration error from either one
- * deletes the settings file and saves reset values. The file path is taken from whichever level
- * opens first. When no file exists at that path, the local and roaming folder prefixes are
- * swapped.
+ * deletes the settings file that the error names and saves reset values. When the error names no
+ * file, the path is taken from whichever level opens first, and when no file exists at that path,
+ * the local and roaming folder prefixes are swapped.
  */
 using System;
 using System.Configuration;
@@ -28,12 +28,12 @@ namespace RocketApp
         ConfigurationManager.OpenExeConfiguration(
           ConfigurationUserLevel.PerUserRoamingAndLocal);
       }
-      catch (ConfigurationErrorsException)
+      catch (ConfigurationErrorsException ex)
       {
         // When this happens we should delete the file and write new settings if
         // possible (if it doesn't throw again ^_^)
 
-        var userSettingsFilePath = GetUserSettingsFilePath();
+        var userSettingsFilePath = ex.Filename ?? GetUserSettingsFilePath();
         // Only an existing file is deleted; Reset and Save then write the default values.
         if (File.Exists(userSettingsFilePath))
           File.Delete(userSettingsFilePath);

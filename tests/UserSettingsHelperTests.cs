@@ -36,5 +36,34 @@ namespace RocketApp.Tests
         File.Delete(path);
       }
     }
+
+    [Fact]
+    public void FixCorruptUserSettingsDeletesTheFileThatFailsToLoad()
+    {
+      var roaming = ConfigurationManager.OpenExeConfiguration(
+        ConfigurationUserLevel.PerUserRoaming).FilePath;
+      var local = ConfigurationManager.OpenExeConfiguration(
+        ConfigurationUserLevel.PerUserRoamingAndLocal).FilePath;
+      Directory.CreateDirectory(Path.GetDirectoryName(roaming));
+      Directory.CreateDirectory(Path.GetDirectoryName(local));
+      try
+      {
+        File.WriteAllText(roaming, "<configuration><userSettings");
+        UserSettingsHelper.FixCorruptUserSettings(new Settings());
+        ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.PerUserRoaming);
+
+        const string intact = "<configuration />";
+        File.WriteAllText(roaming, intact);
+        File.WriteAllText(local, "<configuration><userSettings");
+        UserSettingsHelper.FixCorruptUserSettings(new Settings());
+        Assert.Equal(intact, File.ReadAllText(roaming));
+        ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.PerUserRoamingAndLocal);
+      }
+      finally
+      {
+        File.Delete(roaming);
+        File.Delete(local);
+      }
+    }
   }
 }
