@@ -15,30 +15,7 @@ namespace RocketApp.Tests
     }
 
     [Fact]
-    public void FixCorruptUserSettingsDeletesACorruptLocalConfigOnly()
-    {
-      var path = ConfigurationManager.OpenExeConfiguration(
-        ConfigurationUserLevel.PerUserRoamingAndLocal).FilePath;
-      Directory.CreateDirectory(Path.GetDirectoryName(path));
-      try
-      {
-        File.WriteAllText(path, "<configuration><userSettings");
-        UserSettingsHelper.FixCorruptUserSettings(new Settings());
-        ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.PerUserRoamingAndLocal);
-
-        const string intact = "<configuration />";
-        File.WriteAllText(path, intact);
-        UserSettingsHelper.FixCorruptUserSettings(new Settings());
-        Assert.Equal(intact, File.ReadAllText(path));
-      }
-      finally
-      {
-        File.Delete(path);
-      }
-    }
-
-    [Fact]
-    public void FixCorruptUserSettingsDeletesTheFileThatFailsToLoad()
+    public void FixCorruptUserSettingsDeletesOnlyTheFileThatFailsToLoad()
     {
       var roaming = ConfigurationManager.OpenExeConfiguration(
         ConfigurationUserLevel.PerUserRoaming).FilePath;
@@ -58,6 +35,10 @@ namespace RocketApp.Tests
         UserSettingsHelper.FixCorruptUserSettings(new Settings());
         Assert.Equal(intact, File.ReadAllText(roaming));
         ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.PerUserRoamingAndLocal);
+
+        File.WriteAllText(local, intact);
+        UserSettingsHelper.FixCorruptUserSettings(new Settings());
+        Assert.Equal(intact, File.ReadAllText(local));
       }
       finally
       {
