@@ -90,7 +90,7 @@ namespace RocketApp
       {
         // Passing true makes the process that creates the named mutex its owner; a later process
         // opening the same name does not get ownership.
-        _backgroundSingletonMutex = new System.Threading.Mutex(true, _singletonID);
+        _backgroundSingletonMutex = new Mutex(true, _singletonID);
 
         // A zero timeout tests ownership without blocking: the owning thread gets true again,
         // while a process whose mutex is held by another instance gets false at once.
@@ -123,7 +123,7 @@ namespace RocketApp
         // An unknown culture name makes the constructor throw CultureNotFoundException out of
         // startup; only the UI culture changes, so number and date formatting stay as they were.
         var culture = new CultureInfo(cultureName);
-        System.Threading.Thread.CurrentThread.CurrentUICulture = culture;
+        Thread.CurrentThread.CurrentUICulture = culture;
       }
     }
 
