@@ -113,17 +113,15 @@ namespace RocketApp
     {
       var cultureName = GetTestCultureNameFromRegistry();
 
-      var args = new CommandLineArgs(e.Args);
       // The command-line value is read only when the registry gave null, so a registry setting
       // overrides "TestCulture" on the command line.
-      cultureName = cultureName ?? args.Parameter("TestCulture", null);
+      cultureName = cultureName ?? new CommandLineArgs(e.Args).Parameter("TestCulture", null);
 
       if (cultureName != null)
       {
         // An unknown culture name makes the constructor throw CultureNotFoundException out of
         // startup; only the UI culture changes, so number and date formatting stay as they were.
-        var culture = new CultureInfo(cultureName);
-        Thread.CurrentThread.CurrentUICulture = culture;
+        Thread.CurrentThread.CurrentUICulture = new CultureInfo(cultureName);
       }
     }
 
